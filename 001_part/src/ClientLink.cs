@@ -277,10 +277,10 @@ internal sealed class ClientLink
                 int chatCount = 0;
                 for (i = 1; i < maxResults; i++)
                 {
-                    MainForm.clients[i].userName = String.Empty;
-                    MainForm.clients[i].group = 0;
-                    MainForm.clients[i].rights = 0;
-                    MainForm.clients[i].flags = 0;
+                    MainForm.clients[i].Name = String.Empty;
+                    MainForm.clients[i].Facet = 0;
+                    MainForm.clients[i].X = 0;
+                    MainForm.clients[i].Y = 0;
                 }
                 chatCount = 1;
                 int count = (bufLarge.Length - 7) / 20;
@@ -312,10 +312,10 @@ internal sealed class ClientLink
                     }
                     if (chatCount < maxResults)
                     {
-                        MainForm.clients[chatCount].userName = readString;
-                        MainForm.clients[chatCount].group = tGroup;
-                        MainForm.clients[chatCount].rights = tRights;
-                        MainForm.clients[chatCount].flags = tFlags;
+                        MainForm.clients[chatCount].Name = readString;
+                        MainForm.clients[chatCount].Facet = tGroup;
+                        MainForm.clients[chatCount].X = tRights;
+                        MainForm.clients[chatCount].Y = tFlags;
                         chatCount++;
                     }
                     else

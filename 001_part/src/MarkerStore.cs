@@ -15,6 +15,8 @@ internal sealed class MarkerStore
     internal int spareIndex;
     internal string[] sourceFiles;
     internal int sourceFileCount;
+    internal int firstVisible;
+    internal int lastVisible;
 
     internal void Reset()
     {
@@ -284,7 +286,7 @@ internal sealed class MarkerStore
                 continue;
             if (objects[i].file.Length < 1)
                 continue;
-            string tLine = "\t";
+            string tLine = String.Empty;
             if (objects[i].town)
             {
                 tLine = "+";

@@ -293,17 +293,17 @@ internal sealed partial class MainForm : Form
 		LoadGFX();
 
 		Application.DoEvents();
-		markers.LoadDatabase();
+		markers.Reset();
 
 		Application.DoEvents();
-		markers.LoadExternalData();
+		markers.LoadData();
 
 		Application.DoEvents();
 		filterItems = new System.Windows.Forms.ToolStripMenuItem[64];
 		fShowObj = new bool[64];
 
-		for (int i = 0; i < markers.externalCount; i++)
-			AddFileMenuItem(i, Path.GetFileNameWithoutExtension(markers.externalMaps[i]));
+		for (int i = 0; i < markers.sourceFileCount; i++)
+			AddFileMenuItem(i, Path.GetFileNameWithoutExtension(markers.sourceFiles[i]));
 
 		Application.DoEvents();
 
@@ -731,8 +731,8 @@ internal sealed partial class MainForm : Form
 
 		finalT += timer1.Interval;
 		if (attach) {
-			if (ClientLink.FindCurrent(-1, -1, -1, string.Empty, 40) != attach) {
-				ClientLink.Detach();
+			if (ClientLink.RequestUserList(-1, -1, -1, string.Empty, 40) != attach) {
+				ClientLink.Logout();
 				for (int i = 1; i < 40; i++) {
 					clients[i].Facet = clients[i].X = clients[i].Y = 0;
 					clients[i].Name = string.Empty;
@@ -740,7 +740,7 @@ internal sealed partial class MainForm : Form
 				attach = false;
 				immediateRefresh = true;
 			}
-			if (ClientLink.HasChanged) immediateRefresh = true;
+			if (ClientLink.hasEntries) immediateRefresh = true;
 		}
 
 		// At a 33 ms interval this branch runs roughly every third tick.
@@ -769,8 +769,8 @@ internal sealed partial class MainForm : Form
 			}
 			// While attached, the current player position is reported on every second 100 ms unit.
 			// A failed call detaches and clears clients 1..39. Slot 0 is kept.
-			if (attach && (intervalCount & 1) == 0 && ClientLink.FindCurrent(clients[activeClientIndex].X, clients[activeClientIndex].Y, clients[activeClientIndex].Facet, clients[activeClientIndex].Name, 40) != attach) {
-				ClientLink.Detach();
+			if (attach && (intervalCount & 1) == 0 && ClientLink.RequestUserList(clients[activeClientIndex].X, clients[activeClientIndex].Y, clients[activeClientIndex].Facet, clients[activeClientIndex].Name, 40) != attach) {
+				ClientLink.Logout();
 				for (int i = 1; i < 40; i++) {
 					clients[i].Facet = clients[i].X = clients[i].Y = 0;
 					clients[i].Name = string.Empty;
@@ -877,7 +877,7 @@ internal sealed partial class MainForm : Form
 			m_pleasewait.ShowProgress(this, StringDecryptor.DecodeString(-1095774756), false, false);
 			for (i = 0; i < 10; i++) {
 				if (facets[i].ID == -1) continue;
-				m_pleasewait.CustomProgress(i / 10d, StringDecryptor.DecodeString(-1095774733) + facets[i].Name);
+				m_pleasewait.ReportProgress(i / 10d, StringDecryptor.DecodeString(-1095774733) + facets[i].Name);
 				fn = StringDecryptor.DecodeString(-1095774485) + facets[i].ID + StringDecryptor.DecodeString(-1095774945);
 				fn = dataFolder + StringDecryptor.DecodeString(-1095774372) + fn;
 				if (settings.UseECMaps) {
@@ -904,7 +904,7 @@ internal sealed partial class MainForm : Form
 						// Reduced to 256 colours so that the cache is an 8-bit indexed bitmap.
 						// LoadFacetMap reads exactly 256 palette entries from it.
 						Quantizer quantizer = new Quantizer(256);
-						Bitmap E = quantizer.Process(C);
+						Bitmap E = quantizer.Convert(C);
 
 						WriteBmpToFile(fn, E);
 
@@ -923,7 +923,7 @@ internal sealed partial class MainForm : Form
 						Bitmap B = new Bitmap(facets[i].CLWidth, facets[i].CLHeight, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
 						BitmapData d = B.LockBits(new Rectangle(0, 0, facets[i].CLWidth, facets[i].CLHeight), ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
 
-						ClassicMapLoader.DecompressMap(i, facets[i].CLWidth, facets[i].CLHeight, d.Scan0, d.Stride, settings.ClassicInstallPath, facets[i].CLName);
+						ClassicMapLoader.LoadTextureIntoBuffer(i, facets[i].CLWidth, facets[i].CLHeight, d.Scan0, d.Stride, settings.ClassicInstallPath, facets[i].CLName);
 						B.UnlockBits(d);
 
 						scale = 1f / (1 << settings.MapScale);
@@ -937,7 +937,7 @@ internal sealed partial class MainForm : Form
 						g = null;
 
 						Quantizer quantizer = new Quantizer(256);
-						Bitmap E = quantizer.Process(C);
+						Bitmap E = quantizer.Convert(C);
 
 						WriteBmpToFile(fn, E);
 						quantizer = null;
@@ -954,7 +954,7 @@ internal sealed partial class MainForm : Form
 					}
 				}
 			}
-			m_pleasewait.CustomProgressDone();
+			m_pleasewait.EndProgress();
 		}
 		// Cleared so that maps are loaded lazily by LoadFacetMap.
 		for (i = 0; i < 10; i++)
@@ -1309,36 +1309,36 @@ internal sealed partial class MainForm : Form
 		markers.lastVisible = 0;
 		found = false;
 		foundIndex = 0;
-		for (i = 0; i < markers.entryCount; i++) {
+		for (i = 0; i < markers.objectCount; i++) {
 			// An entry without a valid file index is resolved lazily by file name and cached back
 			// into the entry. Entries whose file is unknown are skipped on every draw.
-			if (markers.externalEntries[i].fileid < 0 || markers.externalEntries[i].fileid >= markers.externalCount) {
-				if (markers.externalEntries[i].file == null || markers.externalEntries[i].file.Length < 3)
+			if (markers.objects[i].fileid < 0 || markers.objects[i].fileid >= markers.sourceFileCount) {
+				if (markers.objects[i].file == null || markers.objects[i].file.Length < 3)
 					continue;
-				markers.externalEntries[i].fileid = markers.FindExternalIndex(Path.GetFileNameWithoutExtension(markers.externalEntries[i].file));
-				if (markers.externalEntries[i].fileid < 0)
+				markers.objects[i].fileid = markers.FindSourceFileIndex(Path.GetFileNameWithoutExtension(markers.objects[i].file));
+				if (markers.objects[i].fileid < 0)
 					continue;
 			}
-			if (!fShowObj[markers.externalEntries[i].fileid])
+			if (!fShowObj[markers.objects[i].fileid])
 				continue;
 			// Facet -1 means the marker belongs to both facets 0 and 1. It is hidden on every
 			// other facet.
-			if (markers.externalEntries[i].facet == -1) {
+			if (markers.objects[i].facet == -1) {
 				if (cmapf > 1)
 					continue;
-			} else if (markers.externalEntries[i].facet != cmapf)
+			} else if (markers.objects[i].facet != cmapf)
 				continue;
-			if (submenuShowOnlyTowns.Checked && markers.externalEntries[i].town)
+			if (submenuShowOnlyTowns.Checked && markers.objects[i].town)
 				continue;
-			if (markers.externalEntries[i].y < minY)
+			if (markers.objects[i].y < minY)
 				continue;
-			// Stopping at the first entry below the view relies on externalEntries being sorted by
+			// Stopping at the first entry below the view relies on objects being sorted by
 			// ascending y. An unsorted list would silently lose markers.
-			if (markers.externalEntries[i].y > maxY)
+			if (markers.objects[i].y > maxY)
 				break;
-			if (markers.externalEntries[i].x < minX || markers.externalEntries[i].x > maxX)
+			if (markers.objects[i].x < minX || markers.objects[i].x > maxX)
 				continue;
-			category = markers.externalEntries[i].category;
+			category = markers.objects[i].category;
 			if (category == -1)
 				continue;
 			if (i < markers.firstVisible)
@@ -1346,12 +1346,12 @@ internal sealed partial class MainForm : Form
 			markers.lastVisible = i;
 			// The hover hit box is 10 screen pixels around the marker, converted to tiles. If
 			// several markers overlap, the last one in list order wins.
-			if (hoverX >= markers.externalEntries[i].x - 10f / scale && hoverX <= markers.externalEntries[i].x + 10f / scale && hoverY >= markers.externalEntries[i].y - 10f / scale && hoverY <= markers.externalEntries[i].y + 10f / scale) {
+			if (hoverX >= markers.objects[i].x - 10f / scale && hoverX <= markers.objects[i].x + 10f / scale && hoverY >= markers.objects[i].y - 10f / scale && hoverY <= markers.objects[i].y + 10f / scale) {
 				found = true;
 				foundIndex = i;
 			}
-			sx = markers.externalEntries[i].x - (int)cmapx;
-			sy = markers.externalEntries[i].y - (int)cmapy;
+			sx = markers.objects[i].x - (int)cmapx;
+			sy = markers.objects[i].y - (int)cmapy;
 			Form_coord_parse(ref sx, ref sy, settings.Zoom, 1);
 			sx += ClientSize.Width / 2;
 			sy += ClientSize.Height / 2;
@@ -1363,12 +1363,12 @@ internal sealed partial class MainForm : Form
 				addCoordsToolStripMenuItem.Text = StringDecryptor.DecodeString(-1095777433);
 			hoverMarker = true;
 			hoverMarkerIndex = foundIndex;
-			sx = markers.externalEntries[foundIndex].x - (int)cmapx;
-			sy = markers.externalEntries[foundIndex].y - (int)cmapy;
+			sx = markers.objects[foundIndex].x - (int)cmapx;
+			sy = markers.objects[foundIndex].y - (int)cmapy;
 			Form_coord_parse(ref sx, ref sy, settings.Zoom, 1);
 			sx += ClientSize.Width / 2;
 			sy += ClientSize.Height / 2;
-			textSize = g.MeasureString(markers.externalEntries[foundIndex].desc, labelFont);
+			textSize = g.MeasureString(markers.objects[foundIndex].desc, labelFont);
 			textRect = new Rectangle(0, 0, (int)textSize.Width, (int)textSize.Height);
 			halfText = textRect.Width / 2;
 			sx -= halfText;
@@ -1383,8 +1383,8 @@ internal sealed partial class MainForm : Form
 				sy = ClientSize.Height - textRect.Height - 4;
 			backBrush = new SolidBrush(Color.FromArgb(128, 0, 0, 0));
 			g.FillRectangle(backBrush, sx - 2, sy - 2, textRect.Width + 4, textRect.Height + 4);
-			g.DrawString(markers.externalEntries[foundIndex].desc, labelFont, shadowBrush, (float)(sx + 2), (float)(sy + 2));
-			g.DrawString(markers.externalEntries[foundIndex].desc, labelFont, labelBrush, (float)sx, (float)sy);
+			g.DrawString(markers.objects[foundIndex].desc, labelFont, shadowBrush, (float)(sx + 2), (float)(sy + 2));
+			g.DrawString(markers.objects[foundIndex].desc, labelFont, labelBrush, (float)sx, (float)sy);
 			backBrush.Dispose();
 			// Returning here skips the reset below, so the menu text and hoverMarkerIndex stay
 			// tied to the hovered marker until a draw finds none.
@@ -1773,7 +1773,7 @@ internal sealed partial class MainForm : Form
 	void MainFormFormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
 	{
 		if (attach) {
-			ClientLink.Detach();
+			ClientLink.Logout();
 			attach = false;
 		}
 
@@ -1816,9 +1816,9 @@ internal sealed partial class MainForm : Form
 		// Hidden filters are stored as concatenated tokens built from the file name.
 		// AddFileMenuItem looks up the same token on the next start.
 		settings.filters = string.Empty;
-		for (int i = 0; i < markers.externalCount; i++) {
+		for (int i = 0; i < markers.sourceFileCount; i++) {
 			if (!filterItems[i].Checked) {
-				settings.filters += StringDecryptor.DecodeString(-1095772324) + Path.GetFileNameWithoutExtension(markers.externalMaps[i]) + StringDecryptor.DecodeString(-1095771383);
+				settings.filters += StringDecryptor.DecodeString(-1095772324) + Path.GetFileNameWithoutExtension(markers.sourceFiles[i]) + StringDecryptor.DecodeString(-1095771383);
 			}
 		}
 
@@ -1914,9 +1914,9 @@ internal sealed partial class MainForm : Form
 		if (result == System.Windows.Forms.DialogResult.OK) {
 
 			settings.filters = string.Empty;
-			for (int i = 0; i < markers.externalCount; i++) {
+			for (int i = 0; i < markers.sourceFileCount; i++) {
 				if (!filterItems[i].Checked) {
-					settings.filters += StringDecryptor.DecodeString(-1095772324) + Path.GetFileNameWithoutExtension(markers.externalMaps[i]) + StringDecryptor.DecodeString(-1095771383);
+					settings.filters += StringDecryptor.DecodeString(-1095772324) + Path.GetFileNameWithoutExtension(markers.sourceFiles[i]) + StringDecryptor.DecodeString(-1095771383);
 				}
 			}
 
@@ -2026,8 +2026,8 @@ internal sealed partial class MainForm : Form
 		ToolStripMenuItem item = (ToolStripMenuItem)sender;
 		// Items are matched by reference. Entries with an empty file name are never treated as
 		// filters.
-		for (int i = 0; i < markers.externalMaps.Length; i++) {
-			if (markers.externalMaps[i].Length < 1) continue;
+		for (int i = 0; i < markers.sourceFiles.Length; i++) {
+			if (markers.sourceFiles[i].Length < 1) continue;
 			if (filterItems[i] == item) {
 				filterItems[i].Checked = !filterItems[i].Checked;
 				fShowObj[i] = !fShowObj[i];
@@ -2056,12 +2056,12 @@ internal sealed partial class MainForm : Form
 		// When a marker is hovered, the dialog edits that marker (pointindex set). Otherwise it
 		// creates a new point at the hovered tile.
 		if (hoverMarker) {
-			WaypointDialog.pointF = markers.externalEntries[hoverMarkerIndex].facet;
-			WaypointDialog.pointx = markers.externalEntries[hoverMarkerIndex].x;
-			WaypointDialog.pointy = markers.externalEntries[hoverMarkerIndex].y;
-			WaypointDialog.pointcat = markers.externalEntries[hoverMarkerIndex].category;
-			WaypointDialog.pointdesc = markers.externalEntries[hoverMarkerIndex].desc;
-			WaypointDialog.pointTown = markers.externalEntries[hoverMarkerIndex].town;
+			WaypointDialog.pointF = markers.objects[hoverMarkerIndex].facet;
+			WaypointDialog.pointx = markers.objects[hoverMarkerIndex].x;
+			WaypointDialog.pointy = markers.objects[hoverMarkerIndex].y;
+			WaypointDialog.pointcat = markers.objects[hoverMarkerIndex].category;
+			WaypointDialog.pointdesc = markers.objects[hoverMarkerIndex].desc;
+			WaypointDialog.pointTown = markers.objects[hoverMarkerIndex].town;
 			WaypointDialog.pointindex = hoverMarkerIndex;
 		}
 		WaypointDialog newpoint = new WaypointDialog();
@@ -2096,7 +2096,7 @@ internal sealed partial class MainForm : Form
 	void MenuItemAttachClick(object sender, EventArgs e)
 	{
 		if (attach) {
-			ClientLink.Detach();
+			ClientLink.Logout();
 			for (int i = 1; i < 40; i++) {
 				clients[i].Facet = clients[i].X = clients[i].Y = 0;
 				clients[i].Name = string.Empty;
@@ -2106,12 +2106,12 @@ internal sealed partial class MainForm : Form
 			immediateRefresh = true;
 			return;
 		}
-		attach = ClientLink.Attach();
+		attach = ClientLink.Login();
 		if (attach) {
 			clients[activeClientIndex].Name = settings.UserName;
 			menuItemAttach.Text = StringDecryptor.DecodeString(-1095777577);
 		} else {
-			ClientLink.Detach();
+			ClientLink.Logout();
 			menuItemAttach.Text = StringDecryptor.DecodeString(-1095775766);
 			for (int i = 1; i < 40; i++) {
 				clients[i].Facet = clients[i].X = clients[i].Y = 0;

@@ -71,7 +71,7 @@ internal static class StringDecryptor
 				{
 					dataLength &= int.MaxValue;
 				}
-				byte[] data = b.q(key, reader.ReadBytes(dataLength));
+				byte[] data = ByteDecryptor.DecryptBytes(key, reader.ReadBytes(dataLength));
 				if ((publicKeyToken != null) != hashMode)
 				{
 					// Each byte is XORed with a token byte rotated left by 3, with the 8 token

@@ -125,7 +125,7 @@ namespace UOCServer
             byte[] hash = new byte[20];
             byte[] challenge = new byte[24];
             byte[] hashInput = new byte[128];
-            ushort checksum = Crc16.y(packet, 25, 65535);
+            ushort checksum = Checksum.CheckSum(packet, 25, 65535);
             int slot = -1;
             int index;
             for (index = 0; index < 40; index++)
@@ -555,7 +555,7 @@ namespace UOCServer
 
         private void SendReply(System.Net.EndPoint target)
         {
-            ushort checksum = Crc16.y(replyBuffer, 25, 65535);
+            ushort checksum = Checksum.CheckSum(replyBuffer, 25, 65535);
             replyBuffer[25] = (byte)(checksum >> 8);
             replyBuffer[26] = (byte)(checksum & 255);
             socket.SendTo(replyBuffer, target);
@@ -563,7 +563,7 @@ namespace UOCServer
 
         private void SendBroadcast(System.Net.EndPoint target)
         {
-            ushort checksum = Crc16.y(broadcastBuffer, bufferLength, 65535);
+            ushort checksum = Checksum.CheckSum(broadcastBuffer, bufferLength, 65535);
             broadcastBuffer[bufferLength] = (byte)(checksum >> 8);
             bufferLength++;
             broadcastBuffer[bufferLength] = (byte)(checksum & 255);
