@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -35,16 +36,21 @@ public class DialogTests
         MarkerStore m = MarkerFixture.Load();
         int count = m.objectCount;
         int extra = m.FindSourceFileIndex("Extra");
+        string categories = Path.Combine(MarkerFixture.WorkDir, "Categories.txt");
+        string[] before = File.ReadAllLines(categories);
         Point(-1, 700, 20, 0, 0, string.Empty, false);
         using (WaypointDialog d = new WaypointDialog())
         {
             d.Show();
+            ComboBox files = Get<ComboBox>(d, "file");
+            Assert.DoesNotContain(categories, files.Items.Cast<string>());
             Get<ComboBox>(d, "category").SelectedIndex = m.FindCategoryIndex("Shrine");
             Get<TextBox>(d, "desc").Text = "New Well";
             Get<CheckBox>(d, "town").Checked = true;
-            Get<ComboBox>(d, "file").SelectedIndex = extra;
+            files.SelectedItem = m.sourceFiles[extra];
             Get<Button>(d, "OK").PerformClick();
         }
+        Assert.Equal(before, File.ReadAllLines(categories));
         Assert.Equal(count + 1, m.objectCount);
         // DrawMarkers stops at the first marker below the view, so the new one must be sorted in.
         Assert.Equal("New Well", m.objects[0].desc);

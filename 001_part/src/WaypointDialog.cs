@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Windows.Forms;
 
 /// <summary>
@@ -40,7 +41,10 @@ internal sealed class WaypointDialog : Form
         town.Checked = pointTown;
         for (int i = 0; i < MainForm.markers.sourceFileCount; i++)
         {
-            file.Items.Add(MainForm.markers.sourceFiles[i]);
+            if (!string.Equals(Path.GetFileName(MainForm.markers.sourceFiles[i]), "Categories.txt", StringComparison.OrdinalIgnoreCase))
+            {
+                file.Items.Add(MainForm.markers.sourceFiles[i]);
+            }
         }
         file.SelectedIndex = 0;
         fileLabel.Visible = file.Visible = pointindex == -1;
@@ -54,8 +58,8 @@ internal sealed class WaypointDialog : Form
         {
             i = markers.objectCount;
             markers.objectCount += 1;
-            markers.objects[i].file = markers.sourceFiles[file.SelectedIndex];
-            markers.objects[i].fileid = file.SelectedIndex;
+            markers.objects[i].fileid = Array.IndexOf(markers.sourceFiles, file.SelectedItem, 0, markers.sourceFileCount);
+            markers.objects[i].file = markers.sourceFiles[markers.objects[i].fileid];
             markers.objects[i].x = pointx;
             markers.objects[i].y = pointy;
             markers.objects[i].facet = pointF;
