@@ -1,5 +1,9 @@
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Windows.Forms;
 using Xunit;
 
 public class MarkerStoreTests
@@ -44,5 +48,28 @@ public class MarkerStoreTests
         Assert.Equal(new[] { true, false }, new[] { town.town, mine.town });
         Assert.Equal(new[] { "Town", "Dungeon", "Shrine" }, new[] { Cat(town), Cat(mine), Cat(s.objects[3]) });
         Assert.Equal(1, mine.facet);
+    }
+
+    [Fact]
+    public void ShowOnlyTownsDrawsTownMarkersAlone()
+    {
+        MarkerStore s = MarkerFixture.Load();
+        MainForm form = (MainForm)FormatterServices.GetUninitializedObject(typeof(MainForm));
+        System.GC.SuppressFinalize(form);
+        void Set(string name, object value) => typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, value);
+        Set("submenuShowOnlyTowns", new ToolStripMenuItem { Checked = true });
+        Set("fShowObj", Enumerable.Repeat(true, 64).ToArray());
+        MainForm.settings = new Options { Zoom = 1 };
+        MainForm.markerIcons = s.categoryNames.Select(n => new Bitmap(31, 31)).ToArray();
+        // With no client area the view holds only the tile at its centre, here each marker's in turn.
+        int FirstDrawnAt(UOCartographer.Object o)
+        {
+            Set("cmapx", (float)o.x);
+            Set("cmapy", (float)o.y);
+            object[] args = { Graphics.FromImage(new Bitmap(8, 8)) };
+            typeof(MainForm).GetMethod("DrawMarkers", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
+            return s.firstVisible;
+        }
+        Assert.Equal(new[] { 0, 999999 }, new[] { FirstDrawnAt(s.objects[0]), FirstDrawnAt(s.objects[2]) });
     }
 }

@@ -16,7 +16,7 @@ public class OptionsFormTests
         return (Convert.ToBase64String(salt), Convert.ToBase64String(hash));
     }
 
-    static void PressOk(params string[] nameText)
+    static DialogResult PressOk(params string[] nameText)
     {
         MainForm.settings = new Options { SAInstallPath = "", ClassicInstallPath = "", filters = "", Address = "old.host",
             port = 1, UserName = "old", Salt = "oldSalt", PasswordHash = "oldHash", GuiUpdateRate = 30, PosUpdateRate = 4 };
@@ -26,6 +26,7 @@ public class OptionsFormTests
             for (int i = 0; i < nameText.Length; i += 2)
                 f.Controls.Find(nameText[i], true)[0].Text = nameText[i + 1];
             ((Button)f.Controls.Find("OK", true)[0]).PerformClick();
+            return f.DialogResult;
         }
     }
 
@@ -43,5 +44,12 @@ public class OptionsFormTests
     {
         PressOk("lConfUser", "bob");
         Assert.Equal(("bob", "oldSalt", "oldHash"), (MainForm.settings.UserName, MainForm.settings.Salt, MainForm.settings.PasswordHash));
+    }
+
+    [Fact]
+    public void OkWithNonNumericPortStaysOpenAndStoresNothing()
+    {
+        Assert.Equal(DialogResult.None, PressOk("lConfAddr", "new.host", "lConfPort", "abc"));
+        Assert.Equal(("old.host", 1), (MainForm.settings.Address, MainForm.settings.port));
     }
 }

@@ -338,7 +338,7 @@ internal sealed class ClientLink
 
     internal static void UpdatePasswordHash(string hash, string uname, string pass)
     {
-        byte[] sha1Data = new byte[128];
+        byte[] sha1Data = new byte[16 + uname.Length + pass.Length];
 
         int chomp, i;
         byte[] hashBytes = new byte[20];

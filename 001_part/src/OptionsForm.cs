@@ -67,8 +67,15 @@ internal sealed class OptionsForm : Form
 
     private void okClick(object sender, EventArgs e)
     {
+        int port;
+        if (!int.TryParse(portTxt.Text, out port))
+        {
+            DialogResult = DialogResult.None;
+            portTxt.Focus();
+            return;
+        }
         var crypt = System.Security.Cryptography.SHA1.Create();
-        byte[] localBuf = new byte[128];
+        byte[] localBuf = new byte[16 + userTxt.Text.Length + passTxt.Text.Length];
         int count;
         bool mustRestart = false;
 
@@ -83,7 +90,7 @@ internal sealed class OptionsForm : Form
         MainForm.settings.UseECMaps = ecMaps.Checked;
 
         MainForm.settings.Address = hostTxt.Text;
-        MainForm.settings.port = Convert.ToInt32(portTxt.Text);
+        MainForm.settings.port = port;
         MainForm.settings.UserName = userTxt.Text;
 
         if (passTxt.Text != "NotYours")
@@ -113,6 +120,7 @@ internal sealed class OptionsForm : Form
             byte[] hashBuf = crypt.ComputeHash(localBuf, 0, count);
             MainForm.settings.PasswordHash = Convert.ToBase64String(hashBuf);
         }
+        crypt.Dispose();
 
         MainForm.settings.ShowServer = showServer.Checked;
         MainForm.settings.GuiUpdateRate = (int)guiRate.Value;

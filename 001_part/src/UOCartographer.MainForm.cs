@@ -187,9 +187,8 @@ internal sealed partial class MainForm : Form
 				opath = StringDecryptor.DecodeString(-1095774351);
 			}
 			XmlSerializer deserializer = new XmlSerializer(settings.GetType());
-			TextReader textReader = new StreamReader(opath);
-			settings = (Options)(deserializer.Deserialize(textReader));
-			textReader.Close();
+			using (TextReader textReader = new StreamReader(opath))
+				settings = (Options)(deserializer.Deserialize(textReader));
 		}
 		catch
 		{
@@ -213,9 +212,8 @@ internal sealed partial class MainForm : Form
 		try
 		{
 			XmlSerializer deserializer = new XmlSerializer(facets.GetType());
-			TextReader textReader = new StreamReader(StringDecryptor.DecodeString(-1095774353));
-			facets = (Facet[])(deserializer.Deserialize(textReader));
-			textReader.Close();
+			using (TextReader textReader = new StreamReader(StringDecryptor.DecodeString(-1095774353)))
+				facets = (Facet[])(deserializer.Deserialize(textReader));
 		}
 		catch
 		{
@@ -722,6 +720,10 @@ internal sealed partial class MainForm : Form
 		if (vecx != 0 || vecy != 0) {
 			cmapx += vecx;
 			cmapy += vecy;
+			if (cmapx < 0f) cmapx = 0f;
+			if (cmapy < 0f) cmapy = 0f;
+			if (cmapx >= facets[cmapf].CLWidth) cmapx = facets[cmapf].CLWidth - 1;
+			if (cmapy >= facets[cmapf].CLHeight) cmapy = facets[cmapf].CLHeight - 1;
 			immediateRefresh = true;
 			vecx *= 0.95f;
 			vecy *= 0.95f;
@@ -1228,15 +1230,17 @@ internal sealed partial class MainForm : Form
 			// marker. It is expected to hold "facet,x,y". Facet -1 leaves the position unchanged.
 			pos = line.IndexOf(StringDecryptor.DecodeString(-1095777463));
 			end = line.IndexOf('!');
-			if (end > pos) {
+			// A line cut short before '!' or the three numbers is skipped.
+			if (end >= pos + 3) {
 				line = line.Substring(pos + 3, end - (pos + 3));
 				line = line.Trim(); line = line.Trim(); line = line.Trim();
 				parameter = line.Split(',');
-				if (Convert.ToInt32(parameter[0]) != -1)
+				int facet, x, y;
+				if (parameter.Length >= 3 && int.TryParse(parameter[0], out facet) && int.TryParse(parameter[1], out x) && int.TryParse(parameter[2], out y) && facet != -1)
 				{
-					clients[activeClientIndex].Facet = Convert.ToInt32(parameter[0]);
-					clients[activeClientIndex].X = Convert.ToInt32(parameter[1]);
-					clients[activeClientIndex].Y = Convert.ToInt32(parameter[2]);
+					clients[activeClientIndex].Facet = facet;
+					clients[activeClientIndex].X = x;
+					clients[activeClientIndex].Y = y;
 				}
 			}
 		}
@@ -1328,7 +1332,7 @@ internal sealed partial class MainForm : Form
 					continue;
 			} else if (markers.objects[i].facet != cmapf)
 				continue;
-			if (submenuShowOnlyTowns.Checked && markers.objects[i].town)
+			if (submenuShowOnlyTowns.Checked && !markers.objects[i].town)
 				continue;
 			if (markers.objects[i].y < minY)
 				continue;
@@ -1636,6 +1640,7 @@ internal sealed partial class MainForm : Form
 				classicPath = classicPath.TrimEnd(new char[] { '\\' });
 				settings.ClassicInstallPath = classicPath;
 			}
+			key.Close();
 		}
 		key = Registry.LocalMachine.OpenSubKey(StringDecryptor.DecodeString(-1095777712));
 		if (key != null) {
@@ -1644,6 +1649,7 @@ internal sealed partial class MainForm : Form
 				saPath = saPath.TrimEnd(new char[] { '\\' });
 				settings.SAInstallPath = saPath;
 			}
+			key.Close();
 		}
 		settings.x = Location.X;
 		settings.y = Location.Y;
@@ -1987,6 +1993,7 @@ internal sealed partial class MainForm : Form
 	{
 		Form aboutDialog = new AboutDialog();
 		DialogResult result = aboutDialog.ShowDialog();
+		aboutDialog.Dispose();
 	}
 
 	void MenuItemZoomInClick(object sender, EventArgs e)

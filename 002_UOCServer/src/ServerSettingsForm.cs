@@ -39,11 +39,17 @@ public sealed class ServerSettingsForm : Form
 
 	private void OkButton_Click(object sender, EventArgs e)
 	{
+		// A port that is not a number keeps the dialog open with nothing stored.
+		int port;
+		if (!int.TryParse(portTextBox.Text, out port))
+		{
+			portTextBox.Focus();
+			return;
+		}
 		// All settings are stored before the loop, because the global branch reads
 		// Server.Settings.globalpw.
 		Server.Settings.address = addressTextBox.Text;
-		// Non-numeric or out-of-range text throws here, after the address is already stored.
-		Server.Settings.port = Convert.ToInt32(portTextBox.Text);
+		Server.Settings.port = port;
 		Server.Settings.global = globalCheckBox.Checked;
 		Server.Settings.globalpw = globalPasswordTextBox.Text;
 		foreach (UserEntry current in users)

@@ -32,18 +32,20 @@ namespace UOCServer
             try
             {
                 System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(Settings.GetType());
-                System.IO.StreamReader reader = new System.IO.StreamReader(StringDecryptor.Decrypt(160628377));
-                Settings = (Options)serializer.Deserialize(reader);
-                reader.Close();
+                using (System.IO.StreamReader reader = new System.IO.StreamReader(StringDecryptor.Decrypt(160628377)))
+                {
+                    Settings = (Options)serializer.Deserialize(reader);
+                }
                 System.Type listType = typeof(System.Collections.ArrayList);
                 System.Type[] extraTypes = new System.Type[1];
                 extraTypes[0] = typeof(Users);
                 serializer = new System.Xml.Serialization.XmlSerializer(listType, extraTypes);
-                reader = new System.IO.StreamReader(StringDecryptor.Decrypt(160628465));
-                Server.Accounts = (System.Collections.ArrayList)serializer.Deserialize(reader);
-                reader.Close();
+                using (System.IO.StreamReader reader = new System.IO.StreamReader(StringDecryptor.Decrypt(160628465)))
+                {
+                    Server.Accounts = (System.Collections.ArrayList)serializer.Deserialize(reader);
+                }
             }
-            catch
+            catch (System.IO.FileNotFoundException)
             {
             }
         }
@@ -238,21 +240,7 @@ namespace UOCServer
 
                             for (index = 0; index < 40; index++)
                             {
-                                if (index != slot && clients[index].accountIndex == clients[slot].accountIndex)
-                                {
-                                    clients[index].protocolStep = 0;
-                                    clients[index].lastSequence = 0u;
-                                    clients[index].accountIndex = -1;
-                                    clients[index].remoteEndPoint = null;
-                                    clients[index].valueTwo = clients[index].valueOne = clients[index].statusCode = 0;
-                                    clients[index].userName = StringDecryptor.Decrypt(160628425);
-                                    Log(StringDecryptor.Decrypt(160628542) + index);
-                                }
-                            }
-
-                            for (index = 0; index < 40; index++)
-                            {
-                                if (index != slot && clients[index].userName == clients[slot].userName)
+                                if (index != slot && clients[index].accountIndex != clients[slot].accountIndex && clients[index].userName == clients[slot].userName)
                                 {
                                     random.GetBytes(salt);
                                     Log(StringDecryptor.Decrypt(160628481) + index);
@@ -329,6 +317,7 @@ namespace UOCServer
                         {
                             saltSource = string.Concat(StringDecryptor.Decrypt(160628568), Settings.port, clients[slot].userName);
                             salt = hasher.ComputeHash(System.Text.Encoding.UTF8.GetBytes(saltSource));
+                            hashInput = new byte[16 + clients[slot].userName.Length + Settings.globalpw.Length];
                             bufferLength = 0;
                             for (index = 0; index < 16; index++)
                             {
@@ -362,6 +351,19 @@ namespace UOCServer
                             Log(string.Concat(new object[] { StringDecryptor.Decrypt(160627903), clients[slot].userName, StringDecryptor.Decrypt(160627887), clients[slot].accountIndex }));
                             token[0] = 255;
                             token[1] = (byte)clients[slot].accountIndex;
+                            for (index = 0; index < 40; index++)
+                            {
+                                if (index != slot && clients[index].accountIndex == clients[slot].accountIndex)
+                                {
+                                    clients[index].protocolStep = 0;
+                                    clients[index].lastSequence = 0u;
+                                    clients[index].accountIndex = -1;
+                                    clients[index].remoteEndPoint = null;
+                                    clients[index].valueTwo = clients[index].valueOne = clients[index].statusCode = 0;
+                                    clients[index].userName = StringDecryptor.Decrypt(160628425);
+                                    Log(StringDecryptor.Decrypt(160628542) + index);
+                                }
+                            }
                         }
                         else
                         {
@@ -576,7 +578,7 @@ namespace UOCServer
             int accountIndex = 0;
             byte[] passwordHash = new byte[20];
             byte[] salt = new byte[16];
-            byte[] hashInput = new byte[128];
+            byte[] hashInput = new byte[16 + name.Length + password.Length];
             int length, position;
             string saltSource;
             foreach (Users account in Accounts)
@@ -607,10 +609,9 @@ namespace UOCServer
                     passwordHash = hasher.ComputeHash(hashInput, 0, length);
                     System.Array.Clear(hashInput, 0, hashInput.Length);
                     Users existing = (Users)Accounts[accountIndex];
-                    Accounts.Remove(existing);
                     existing.salt = System.Convert.ToBase64String(salt);
                     existing.PasswordHash = System.Convert.ToBase64String(passwordHash);
-                    Accounts.Add(existing);
+                    Accounts[accountIndex] = existing;
                     instance.Log(StringDecryptor.Decrypt(160627838) + name);
                     return;
                 }
