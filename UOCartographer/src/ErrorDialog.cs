@@ -15,7 +15,7 @@ internal sealed class ErrorDialog : Form
         InitializeComponent();
     }
 
-    internal void np(string text)
+    internal void SetReport(string text)
     {
         report.Text = text;
     }

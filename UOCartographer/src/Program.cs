@@ -23,10 +23,8 @@ static class Program {
         if (System.Diagnostics.Debugger.IsAttached)
             return;
         Exception ex = (Exception)e.ExceptionObject;
-        System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace(ex, true);
-        var str = ex.ToString();
         ErrorDialog cd = new ErrorDialog();
-        cd.np(str);
+        cd.SetReport(ex.ToString());
         cd.ShowDialog();
         // Exits after the dialog closes, since the domain cannot continue after an unhandled
         // exception.

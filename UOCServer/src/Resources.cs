@@ -5,13 +5,13 @@ using System.Resources;
 
 [DebuggerNonUserCode]
 [GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "2.0.0.0")]
-internal sealed class Resources2
+internal sealed class Resources
 {
 	private static ResourceManager resourceMan;
 
 	private static CultureInfo resourceCulture;
 
-	internal Resources2()
+	internal Resources()
 	{
 	}
 
@@ -19,7 +19,7 @@ internal sealed class Resources2
 	{
 		if (resourceMan == null)
 		{
-			ResourceManager resourceManager = new ResourceManager(StringDecryptor.Decrypt(160628404), typeof(Resources2).Assembly);
+			ResourceManager resourceManager = new ResourceManager(StringDecryptor.Decrypt(160628404), typeof(Resources).Assembly);
 			resourceMan = resourceManager;
 		}
 		return resourceMan;
