@@ -24,7 +24,7 @@ internal sealed class ClientLink
     private static byte[] bufSalt = new byte[16];
     private static byte[] bufUOSeed = new byte[4];
 
-    private static byte[] bufPasswordHash = new byte[128];
+    private static byte[] bufName = new byte[128];
     private static byte[] bufPasswordByte = new byte[20];
     private static byte[] bufPasswordCombined = new byte[24];
 
@@ -215,35 +215,35 @@ internal sealed class ClientLink
         return;
     }
 
-    internal static bool RequestUserList(int chatID, int chatFlags, int pingFlags, string searchString, int maxResults)
+    internal static bool RequestUserList(int x, int y, int facet, string name, int maxResults)
     {
         byte[] inData = new byte[20];
 
-        int i, j, chatByteCount;
+        int i, j, offset;
         IPEndPoint noPoint = new IPEndPoint(IPAddress.Any, 0);
         ushort checkCode;
 
 
         hasEntries = false;
-        if (chatID != -1)
+        if (x != -1)
         {
             BuildPacketHeader(5, messageNum);
 
-            inData[0] = (byte)pingFlags;
-            inData[1] = (byte)((chatID >> 8) & 0xff);
-            inData[2] = (byte)(chatID & 0xff);
-            inData[3] = (byte)((chatFlags >> 8) & 0xff);
-            inData[4] = (byte)(chatFlags & 0xff);
+            inData[0] = (byte)facet;
+            inData[1] = (byte)((x >> 8) & 0xff);
+            inData[2] = (byte)(x & 0xff);
+            inData[3] = (byte)((y >> 8) & 0xff);
+            inData[4] = (byte)(y & 0xff);
 
-            if (searchString.Length > 14)
+            if (name.Length > 14)
             {
-                searchString = searchString.Substring(0, 14);
+                name = name.Substring(0, 14);
             }
-            for (j = 0; j < searchString.Length; j++)
+            for (j = 0; j < name.Length; j++)
             {
-                inData[5 + j] = (byte)searchString[j];
+                inData[5 + j] = (byte)name[j];
             }
-            inData[5 + searchString.Length] = 0x00;
+            inData[5 + name.Length] = 0x00;
 
             AppendPayload(inData, 20);
 
@@ -273,8 +273,8 @@ internal sealed class ClientLink
                     return true;
                 }
                 hasEntries = true;
-                chatByteCount = 5;
-                int chatCount = 0;
+                offset = 5;
+                int clientCount = 0;
                 for (i = 1; i < maxResults; i++)
                 {
                     MainForm.clients[i].Name = String.Empty;
@@ -282,41 +282,41 @@ internal sealed class ClientLink
                     MainForm.clients[i].X = 0;
                     MainForm.clients[i].Y = 0;
                 }
-                chatCount = 1;
+                clientCount = 1;
                 int count = (bufLarge.Length - 7) / 20;
                 int j2, byteReadCount;
                 for (i = 0; i < count; i++)
                 {
                     byteReadCount = 0;
-                    int tGroup = bufLarge[chatByteCount];
-                    chatByteCount += 1;
-                    int tRights = (bufLarge[chatByteCount] << 8) + bufLarge[chatByteCount + 1];
-                    chatByteCount += 2;
-                    int tFlags = (bufLarge[chatByteCount] << 8) + bufLarge[chatByteCount + 1];
-                    chatByteCount += 2;
+                    int tFacet = bufLarge[offset];
+                    offset += 1;
+                    int tX = (bufLarge[offset] << 8) + bufLarge[offset + 1];
+                    offset += 2;
+                    int tY = (bufLarge[offset] << 8) + bufLarge[offset + 1];
+                    offset += 2;
 
                     for (j2 = 0; j2 < 15; j2++)
                     {
-                        bufPasswordHash[j2] = bufLarge[chatByteCount];
-                        if (bufLarge[chatByteCount] != 0)
+                        bufName[j2] = bufLarge[offset];
+                        if (bufLarge[offset] != 0)
                         {
                             byteReadCount++;
                         }
-                        chatByteCount += 1;
+                        offset += 1;
                     }
-                    readString = System.Text.Encoding.ASCII.GetString(bufPasswordHash, 0, byteReadCount);
+                    readString = System.Text.Encoding.ASCII.GetString(bufName, 0, byteReadCount);
 
                     if (readString.CompareTo(MainForm.settings.UserName) == 0)
                     {
                         continue;
                     }
-                    if (chatCount < maxResults)
+                    if (clientCount < maxResults)
                     {
-                        MainForm.clients[chatCount].Name = readString;
-                        MainForm.clients[chatCount].Facet = tGroup;
-                        MainForm.clients[chatCount].X = tRights;
-                        MainForm.clients[chatCount].Y = tFlags;
-                        chatCount++;
+                        MainForm.clients[clientCount].Name = readString;
+                        MainForm.clients[clientCount].Facet = tFacet;
+                        MainForm.clients[clientCount].X = tX;
+                        MainForm.clients[clientCount].Y = tY;
+                        clientCount++;
                     }
                     else
                     {

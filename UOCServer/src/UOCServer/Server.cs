@@ -81,7 +81,7 @@ namespace UOCServer
                 this.clients[index].accountIndex = -1;
                 this.clients[index].protocolStep = 0;
                 this.clients[index].lastSequence = 0u;
-                this.clients[index].statusCode = this.clients[index].valueOne = this.clients[index].valueTwo = 0;
+                this.clients[index].facet = this.clients[index].x = this.clients[index].y = 0;
                 this.clients[index].userName = StringDecryptor.Decrypt(160628425);
                 this.clients[index].remoteEndPoint = null;
             }
@@ -149,7 +149,7 @@ namespace UOCServer
                     this.clients[slot].lastSequence = 0u;
                     this.clients[slot].protocolStep = 0;
                     this.clients[slot].accountIndex = -1;
-                    this.clients[slot].statusCode = this.clients[slot].valueOne = this.clients[slot].valueTwo = 0;
+                    this.clients[slot].facet = this.clients[slot].x = this.clients[slot].y = 0;
                     this.clients[slot].remoteEndPoint = null;
                     this.clients[slot].userName = StringDecryptor.Decrypt(160628425);
                 }
@@ -188,7 +188,7 @@ namespace UOCServer
                 this.clients[slot].remoteEndPoint = sender;
                 this.clients[slot].protocolStep = 0;
                 this.clients[slot].lastSequence = 0u;
-                this.clients[slot].statusCode = this.clients[slot].valueOne = this.clients[slot].valueTwo = 0;
+                this.clients[slot].facet = this.clients[slot].x = this.clients[slot].y = 0;
             }
 
             this.clients[slot].lastActivity = System.DateTime.Now;
@@ -285,7 +285,7 @@ namespace UOCServer
                         clients[slot].lastSequence = 0u;
                         clients[slot].accountIndex = -1;
                         clients[slot].remoteEndPoint = null;
-                        clients[slot].valueTwo = clients[slot].valueOne = clients[slot].statusCode = 0;
+                        clients[slot].y = clients[slot].x = clients[slot].facet = 0;
                         clients[slot].userName = StringDecryptor.Decrypt(160628425);
                     }
                     else if (clients[slot].accountIndex >= 32768)
@@ -297,7 +297,7 @@ namespace UOCServer
                         clients[slot].protocolStep = 0;
                         clients[slot].lastSequence = 0u;
                         clients[slot].accountIndex = -1;
-                        clients[slot].valueTwo = clients[slot].valueOne = clients[slot].statusCode = 0;
+                        clients[slot].y = clients[slot].x = clients[slot].facet = 0;
                         clients[slot].remoteEndPoint = null;
                         clients[slot].userName = StringDecryptor.Decrypt(160628425);
                         Log(StringDecryptor.Decrypt(160628552));
@@ -359,7 +359,7 @@ namespace UOCServer
                                     clients[index].lastSequence = 0u;
                                     clients[index].accountIndex = -1;
                                     clients[index].remoteEndPoint = null;
-                                    clients[index].valueTwo = clients[index].valueOne = clients[index].statusCode = 0;
+                                    clients[index].y = clients[index].x = clients[index].facet = 0;
                                     clients[index].userName = StringDecryptor.Decrypt(160628425);
                                     Log(StringDecryptor.Decrypt(160628542) + index);
                                 }
@@ -393,7 +393,7 @@ namespace UOCServer
                             clients[slot].lastSequence = 0u;
                             clients[slot].protocolStep = 0;
                             clients[slot].accountIndex = -1;
-                            clients[slot].valueTwo = clients[slot].valueOne = clients[slot].statusCode = 0;
+                            clients[slot].y = clients[slot].x = clients[slot].facet = 0;
                             clients[slot].remoteEndPoint = null;
                             clients[slot].userName = StringDecryptor.Decrypt(160628425);
                         }
@@ -407,15 +407,15 @@ namespace UOCServer
                         clients[slot].lastSequence = 0u;
                         clients[slot].protocolStep = 0;
                         clients[slot].accountIndex = -1;
-                        clients[slot].valueTwo = clients[slot].valueOne = clients[slot].statusCode = 0;
+                        clients[slot].y = clients[slot].x = clients[slot].facet = 0;
                         clients[slot].remoteEndPoint = null;
                         clients[slot].userName = StringDecryptor.Decrypt(160628425);
                     }
                     else
                     {
-                        clients[slot].statusCode = packet[5];
-                        clients[slot].valueOne = (packet[6] << 8) + packet[7];
-                        clients[slot].valueTwo = (packet[8] << 8) + packet[9];
+                        clients[slot].facet = packet[5];
+                        clients[slot].x = (packet[6] << 8) + packet[7];
+                        clients[slot].y = (packet[8] << 8) + packet[9];
                         clients[slot].lastSequence = sequence;
                     }
 
@@ -426,7 +426,7 @@ namespace UOCServer
                     clients[slot].lastSequence = 0u;
                     clients[slot].protocolStep = 0;
                     clients[slot].accountIndex = -1;
-                    clients[slot].statusCode = clients[slot].valueOne = clients[slot].valueTwo = 0;
+                    clients[slot].facet = clients[slot].x = clients[slot].y = 0;
                     clients[slot].remoteEndPoint = null;
                     clients[slot].userName = StringDecryptor.Decrypt(160628425);
                     break;
@@ -445,7 +445,7 @@ namespace UOCServer
                 clients[pollIndex].lastSequence = 0u;
                 clients[pollIndex].protocolStep = 0;
                 clients[pollIndex].accountIndex = -1;
-                clients[pollIndex].statusCode = clients[pollIndex].valueOne = clients[pollIndex].valueTwo = 0;
+                clients[pollIndex].facet = clients[pollIndex].x = clients[pollIndex].y = 0;
                 clients[pollIndex].remoteEndPoint = null;
                 clients[pollIndex].userName = StringDecryptor.Decrypt(160628425);
                 pollIndex++;
@@ -471,11 +471,11 @@ namespace UOCServer
             BeginBroadcast(5, this.clients[pollIndex].lastSequence);
             for (int index = 0; index < 40; index++)
             {
-                if (clients[index].valueOne != 0 || clients[index].valueTwo != 0)
+                if (clients[index].x != 0 || clients[index].y != 0)
                 {
-                    AppendBroadcastByte((byte)clients[index].statusCode);
-                    AppendBroadcastUInt16((ushort)clients[index].valueOne);
-                    AppendBroadcastUInt16((ushort)clients[index].valueTwo);
+                    AppendBroadcastByte((byte)clients[index].facet);
+                    AppendBroadcastUInt16((ushort)clients[index].x);
+                    AppendBroadcastUInt16((ushort)clients[index].y);
                     AppendBroadcastString(clients[index].userName, 15);
                 }
             }
@@ -789,9 +789,9 @@ namespace UOCServer
             public int accountIndex;
             public System.Net.EndPoint remoteEndPoint;
             public uint lastSequence;
-            public int statusCode;
-            public int valueOne;
-            public int valueTwo;
+            public int facet;
+            public int x;
+            public int y;
             public string userName;
             public int protocolStep;
             public System.DateTime lastActivity;
