@@ -22,18 +22,8 @@ sealed class ClassicMapLoader
 		}
 		string separator = StringDecryptor.DecodeString(-1095774372);
 		BinaryReader mapReader = new BinaryReader(File.Open(dataPath + separator + mapFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
-		object[] indexPath = new object[4];
-		indexPath[0] = dataPath;
-		indexPath[1] = StringDecryptor.DecodeString(-1095776305);
-		indexPath[2] = mapIndex;
-		indexPath[3] = StringDecryptor.DecodeString(-1095776271);
-		BinaryReader indexReader = new BinaryReader(File.Open(string.Concat(indexPath), FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
-		object[] staticsPath = new object[4];
-		staticsPath[0] = dataPath;
-		staticsPath[1] = StringDecryptor.DecodeString(-1095776282);
-		staticsPath[2] = mapIndex;
-		staticsPath[3] = StringDecryptor.DecodeString(-1095776271);
-		BinaryReader staticsReader = new BinaryReader(File.Open(string.Concat(staticsPath), FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+		BinaryReader indexReader = new BinaryReader(File.Open(dataPath + StringDecryptor.DecodeString(-1095776305) + mapIndex + StringDecryptor.DecodeString(-1095776271), FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+		BinaryReader staticsReader = new BinaryReader(File.Open(dataPath + StringDecryptor.DecodeString(-1095776282) + mapIndex + StringDecryptor.DecodeString(-1095776271), FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
 		int column = 0;
 		int row = 0;
 		// Blocks are 8x8 and go down a column before moving right. Terrain writes are not
@@ -52,9 +42,9 @@ sealed class ClassicMapLoader
 					// Byte 3 holds the signed altitude until the final pass, so the static and
 					// shading passes can compare heights by reading it back as sbyte.
 					pixels[(row + offsetY) * stride + (column + offsetX) * 4 + 3] = (byte)altitude;
-					pixels[(row + offsetY) * stride + (column + offsetX) * 4 + 2] = (byte)(red[(int)colorIndex] * 255f);
-					pixels[(row + offsetY) * stride + (column + offsetX) * 4 + 1] = (byte)(green[(int)colorIndex] * 255f);
-					pixels[(row + offsetY) * stride + (column + offsetX) * 4] = (byte)(blue[(int)colorIndex] * 255f);
+					pixels[(row + offsetY) * stride + (column + offsetX) * 4 + 2] = (byte)(red[colorIndex] * 255f);
+					pixels[(row + offsetY) * stride + (column + offsetX) * 4 + 1] = (byte)(green[colorIndex] * 255f);
+					pixels[(row + offsetY) * stride + (column + offsetX) * 4] = (byte)(blue[colorIndex] * 255f);
 				}
 			}
 			// Each 12-byte index entry matches the terrain block just read, in the same order.
@@ -69,20 +59,20 @@ sealed class ClassicMapLoader
 				MainForm.settings.RCSOffset = 16384;
 			}
 			// An offset of 0xFFFFFFFF marks a block with no statics.
-			if (staticsOffset != 4294967295u)
+			if (staticsOffset != uint.MaxValue)
 			{
-				staticsReader.BaseStream.Seek((long)((ulong)staticsOffset), SeekOrigin.Begin);
+				staticsReader.BaseStream.Seek(staticsOffset, SeekOrigin.Begin);
 				// Each static record is 7 bytes: colour index, x, y, altitude, and 2 ignored
 				// bytes. The length counts bytes.
 				for (; staticsLength > 0u; staticsLength -= 7u)
 				{
 					ushort colorIndex = staticsReader.ReadUInt16();
-					int offsetX = (int)staticsReader.ReadByte();
-					int offsetY = (int)staticsReader.ReadByte();
+					int offsetX = staticsReader.ReadByte();
+					int offsetY = staticsReader.ReadByte();
 					sbyte altitude = staticsReader.ReadSByte();
 					staticsReader.ReadUInt16();
 					colorIndex += (ushort)MainForm.settings.RCSOffset;
-					if (column + offsetX >= width || row + offsetY >= height || (int)colorIndex >= red.Length || (int)colorIndex >= green.Length || (int)colorIndex >= blue.Length)
+					if (column + offsetX >= width || row + offsetY >= height || colorIndex >= red.Length || colorIndex >= green.Length || colorIndex >= blue.Length)
 					{
 						continue;
 					}
@@ -90,9 +80,9 @@ sealed class ClassicMapLoader
 					// later records win.
 					if (altitude >= (sbyte)pixels[(row + offsetY) * stride + (column + offsetX) * 4 + 3])
 					{
-						ushort r = (ushort)(red[(int)colorIndex] * 255f);
-						ushort g = (ushort)(green[(int)colorIndex] * 255f);
-						ushort b = (ushort)(blue[(int)colorIndex] * 255f);
+						ushort r = (ushort)(red[colorIndex] * 255f);
+						ushort g = (ushort)(green[colorIndex] * 255f);
+						ushort b = (ushort)(blue[colorIndex] * 255f);
 						// Dark static colours are skipped so they leave the terrain visible. A
 						// 5-bit channel of 1 scales to 8 and 2 scales to 16, so a static is drawn
 						// only if some channel is 2 or more.
@@ -119,8 +109,8 @@ sealed class ClassicMapLoader
 			Application.DoEvents();
 			for (column = 1; column < width - 1; column++)
 			{
-				int altitude = (int)((sbyte)pixels[row * stride + column * 4 + 3]);
-				int neighbour = (int)((sbyte)pixels[(row + 1) * stride + (column - 1) * 4 + 3]);
+				int altitude = (sbyte)pixels[row * stride + column * 4 + 3];
+				int neighbour = (sbyte)pixels[(row + 1) * stride + (column - 1) * 4 + 3];
 				int heightDifference = altitude - neighbour;
 				if (heightDifference < 0)
 				{
@@ -135,14 +125,14 @@ sealed class ClassicMapLoader
 				heightDifference = 0;
 				// heightDifference is 0 here, so a lower pixel scales to 80% (200 becomes 160) and
 				// a higher one to 125% (220 becomes 275, clamped to 255).
-				if (altitude < (int)((sbyte)pixels[(row + 1) * stride + (column - 1) * 4 + 3]))
+				if (altitude < (sbyte)pixels[(row + 1) * stride + (column - 1) * 4 + 3])
 				{
-					ushort r = (ushort)pixels[(row + 1) * stride + (column + 1) * 4 + 2];
-					ushort g = (ushort)pixels[(row + 1) * stride + (column + 1) * 4 + 1];
-					ushort b = (ushort)pixels[(row + 1) * stride + (column + 1) * 4];
-					r = (ushort)((int)r * (80 + heightDifference) / 100);
-					g = (ushort)((int)g * (80 + heightDifference) / 100);
-					b = (ushort)((int)b * (80 + heightDifference) / 100);
+					ushort r = pixels[(row + 1) * stride + (column + 1) * 4 + 2];
+					ushort g = pixels[(row + 1) * stride + (column + 1) * 4 + 1];
+					ushort b = pixels[(row + 1) * stride + (column + 1) * 4];
+					r = (ushort)(r * (80 + heightDifference) / 100);
+					g = (ushort)(g * (80 + heightDifference) / 100);
+					b = (ushort)(b * (80 + heightDifference) / 100);
 					if (r > 255)
 					{
 						r = 255;
@@ -171,14 +161,14 @@ sealed class ClassicMapLoader
 					pixels[(row + 1) * stride + (column + 1) * 4 + 1] = (byte)g;
 					pixels[(row + 1) * stride + (column + 1) * 4] = (byte)b;
 				}
-				else if (altitude > (int)((sbyte)pixels[(row + 1) * stride + (column - 1) * 4 + 3]))
+				else if (altitude > (sbyte)pixels[(row + 1) * stride + (column - 1) * 4 + 3])
 				{
-					ushort r = (ushort)pixels[(row + 1) * stride + (column + 1) * 4 + 2];
-					ushort g = (ushort)pixels[(row + 1) * stride + (column + 1) * 4 + 1];
-					ushort b = (ushort)pixels[(row + 1) * stride + (column + 1) * 4];
-					r = (ushort)((int)r * 100 / (80 + heightDifference));
-					g = (ushort)((int)g * 100 / (80 + heightDifference));
-					b = (ushort)((int)b * 100 / (80 + heightDifference));
+					ushort r = pixels[(row + 1) * stride + (column + 1) * 4 + 2];
+					ushort g = pixels[(row + 1) * stride + (column + 1) * 4 + 1];
+					ushort b = pixels[(row + 1) * stride + (column + 1) * 4];
+					r = (ushort)(r * 100 / (80 + heightDifference));
+					g = (ushort)(g * 100 / (80 + heightDifference));
+					b = (ushort)(b * 100 / (80 + heightDifference));
 					if (r > 255)
 					{
 						r = 255;
@@ -260,15 +250,15 @@ sealed class ClassicMapLoader
 			MessageBox.Show(StringDecryptor.DecodeString(-1095776641), StringDecryptor.DecodeString(-1095778052));
 			return false;
 		}
-		for (int index = 0; (long)index < length / 2L; index++)
+		for (int index = 0; index < length / 2L; index++)
 		{
 			byte value = reader.ReadByte();
-			ushort color = (ushort)value;
+			ushort color = value;
 			value = reader.ReadByte();
-			color |= (ushort)((int)value << 8);
-			float r = (float)(color >> 10 & 31);
-			float g = (float)(color >> 5 & 31);
-			float b = (float)(color & 31);
+			color |= (ushort)(value << 8);
+			float r = color >> 10 & 31;
+			float g = color >> 5 & 31;
+			float b = color & 31;
 			r /= 31f;
 			g /= 31f;
 			b /= 31f;
