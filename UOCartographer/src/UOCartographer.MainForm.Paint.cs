@@ -6,8 +6,8 @@ internal sealed partial class MainForm
 {
 	/// <summary>
 	/// Draws the whole view: the map around cmapx, cmapy (turned by 45 degrees with Tilt, as
-	/// Form_coord_parse does with rotation 1), the markers, the server's users, the player, the
-	/// mark and the hovered tile.
+	/// Form_coord_transform does with rotation 1), the markers, the server's users, the player,
+	/// the mark and the hovered tile.
 	/// </summary>
 	unsafe void Form_Paint(Graphics g)
 	{
@@ -57,12 +57,12 @@ internal sealed partial class MainForm
 					continue;
 				int sx = clients[i].X - (int)cmapx;
 				int sy = clients[i].Y - (int)cmapy;
-				Form_coord_parse(ref sx, ref sy, settings.Zoom, 1);
+				Form_coord_transform(ref sx, ref sy, settings.Zoom, 1);
 				sx += w / 2;
 				sy += h / 2;
 				g.FillEllipse(labelBrush, sx - 2, sy - 2, 5, 5);
-				g.DrawString(clients[i].Name, labelFont, shadowBrush, (float)(sx + 6), (float)(sy - 6));
-				g.DrawString(clients[i].Name, labelFont, labelBrush, (float)(sx + 4), (float)(sy - 8));
+				g.DrawString(clients[i].Name, labelFont, shadowBrush, sx + 6, sy - 6);
+				g.DrawString(clients[i].Name, labelFont, labelBrush, sx + 4, sy - 8);
 			}
 		}
 

@@ -680,7 +680,7 @@ internal sealed partial class MainForm : Form
 			{
 				int dragX = fmouseX[(fmouseindex - 1) & 15] - mouseX;
 				int dragY = fmouseY[(fmouseindex - 1) & 15] - mouseY;
-				Form_coord_parse(ref dragX, ref dragY, 1f, -1);
+				Form_coord_transform(ref dragX, ref dragY, 1f, -1);
 				cmapx += dragX / settings.Zoom;
 				cmapy += dragY / settings.Zoom;
 				immediateRefresh = true;
@@ -698,7 +698,7 @@ internal sealed partial class MainForm : Form
 			mouseX -= ClientSize.Width / 2;
 			mouseY -= ClientSize.Height / 2;
 			float z = settings.Zoom;
-			Form_coord_parse(ref mouseX, ref mouseY, 1 / z, -1);
+			Form_coord_transform(ref mouseX, ref mouseY, 1 / z, -1);
 			mouseX += (int)cmapx;
 			mouseY += (int)cmapy;
 			hoverX = mouseX;
@@ -804,7 +804,7 @@ internal sealed partial class MainForm : Form
 
 	void LoadGFX() {
 		facetMaps = new Bitmap[10];
-		GenerateDDS();
+		GenerateMapCaches();
 		startupImage = (Bitmap)Image.FromStream(GetType().Assembly.GetManifestResourceStream(StringDecryptor.DecodeString(-1095774710)));
 		resourceImage1 = (Bitmap)Image.FromStream(GetType().Assembly.GetManifestResourceStream(StringDecryptor.DecodeString(-1095774678)));
 		resourceImage2 = (Bitmap)Image.FromStream(GetType().Assembly.GetManifestResourceStream(StringDecryptor.DecodeString(-1095774643)));
@@ -848,21 +848,21 @@ internal sealed partial class MainForm : Form
 	/// Builds any missing per-facet map caches. The check loop only decides whether the slow path
 	/// runs. Inside it, facets whose cache already exists are not rebuilt.
 	/// </summary>
-	void GenerateDDS() {
+	void GenerateMapCaches() {
 		int i;
-		string fn;
-		bool bC = true;
+		string fileName;
+		bool allCached = true;
 
 		for (i = 0; i < 10; i++) {
 			if (facets[i].ID == -1) continue;
-			fn = StringDecryptor.DecodeString(-1095774485) + facets[i].ID + StringDecryptor.DecodeString(-1095774945);
-			fn = dataFolder + StringDecryptor.DecodeString(-1095774372) + fn;
-			if (!File.Exists(fn)) {
-				bC = false;
+			fileName = StringDecryptor.DecodeString(-1095774485) + facets[i].ID + StringDecryptor.DecodeString(-1095774945);
+			fileName = dataFolder + StringDecryptor.DecodeString(-1095774372) + fileName;
+			if (!File.Exists(fileName)) {
+				allCached = false;
 			}
 		}
 
-		if (!bC) {
+		if (!allCached) {
 			if (splashform != null) {
 				Control.CheckForIllegalCrossThreadCalls = false;
 				SplashForm.CloseSplash();
@@ -880,76 +880,76 @@ internal sealed partial class MainForm : Form
 			for (i = 0; i < 10; i++) {
 				if (facets[i].ID == -1) continue;
 				m_pleasewait.ReportProgress(i / 10d, StringDecryptor.DecodeString(-1095774733) + facets[i].Name);
-				fn = StringDecryptor.DecodeString(-1095774485) + facets[i].ID + StringDecryptor.DecodeString(-1095774945);
-				fn = dataFolder + StringDecryptor.DecodeString(-1095774372) + fn;
+				fileName = StringDecryptor.DecodeString(-1095774485) + facets[i].ID + StringDecryptor.DecodeString(-1095774945);
+				fileName = dataFolder + StringDecryptor.DecodeString(-1095774372) + fileName;
 				if (settings.UseECMaps) {
-					if (!File.Exists(fn) && File.Exists(settings.SAInstallPath + StringDecryptor.DecodeString(-1095774372) + facets[i].ECDDSName)) {
+					if (!File.Exists(fileName) && File.Exists(settings.SAInstallPath + StringDecryptor.DecodeString(-1095774372) + facets[i].ECDDSName)) {
 
-						Bitmap B = new Bitmap(facets[i].ECWidth, facets[i].ECHeight, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
-						BitmapData d = B.LockBits(new Rectangle(0, 0, facets[i].ECWidth, facets[i].ECHeight), ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
+						Bitmap source = new Bitmap(facets[i].ECWidth, facets[i].ECHeight, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
+						BitmapData data = source.LockBits(new Rectangle(0, 0, facets[i].ECWidth, facets[i].ECHeight), ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
 
-						DecompressDXT1_File(settings.SAInstallPath + StringDecryptor.DecodeString(-1095774372) + facets[i].ECDDSName, facets[i].ECWidth, facets[i].ECHeight, d.Scan0);
-						B.UnlockBits(d);
+						DecompressDXT1_File(settings.SAInstallPath + StringDecryptor.DecodeString(-1095774372) + facets[i].ECDDSName, facets[i].ECWidth, facets[i].ECHeight, data.Scan0);
+						source.UnlockBits(data);
 
 						// MapScale shrinks the cached map by a power of two. For example, MapScale
 						// 1 turns a 5120-wide map into a 2560-wide one.
 						scale = 1f / (1 << settings.MapScale);
 						scaledWidth = (int)(facets[i].ECWidth * scale);
 						scaledHeight = (int)(facets[i].ECHeight * scale);
-						Bitmap C = new Bitmap(scaledWidth, scaledHeight, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
-						Graphics g = Graphics.FromImage(C);
+						Bitmap scaled = new Bitmap(scaledWidth, scaledHeight, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
+						Graphics g = Graphics.FromImage(scaled);
 						g.InterpolationMode = InterpolationMode.NearestNeighbor;
-						g.DrawImage(B, 0, 0, scaledWidth, scaledHeight);
+						g.DrawImage(source, 0, 0, scaledWidth, scaledHeight);
 						g.Dispose();
 						g = null;
 
 						// Reduced to 256 colours so that the cache is an 8-bit indexed bitmap.
 						// LoadFacetMap reads exactly 256 palette entries from it.
 						Quantizer quantizer = new Quantizer(256);
-						Bitmap E = quantizer.Convert(C);
+						Bitmap indexed = quantizer.Convert(scaled);
 
-						WriteBmpToFile(fn, E);
+						WriteBmpToFile(fileName, indexed);
 
 						quantizer = null;
-						B.Dispose();
-						B = null;
-						C.Dispose();
-						C = null;
-						d = null;
-						E.Dispose();
-						E = null;
+						source.Dispose();
+						source = null;
+						scaled.Dispose();
+						scaled = null;
+						data = null;
+						indexed.Dispose();
+						indexed = null;
 					}
 				} else {
-					if (!File.Exists(fn) && File.Exists(settings.ClassicInstallPath + StringDecryptor.DecodeString(-1095774372) + facets[i].CLName)) {
+					if (!File.Exists(fileName) && File.Exists(settings.ClassicInstallPath + StringDecryptor.DecodeString(-1095774372) + facets[i].CLName)) {
 
-						Bitmap B = new Bitmap(facets[i].CLWidth, facets[i].CLHeight, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
-						BitmapData d = B.LockBits(new Rectangle(0, 0, facets[i].CLWidth, facets[i].CLHeight), ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
+						Bitmap source = new Bitmap(facets[i].CLWidth, facets[i].CLHeight, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
+						BitmapData data = source.LockBits(new Rectangle(0, 0, facets[i].CLWidth, facets[i].CLHeight), ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
 
-						ClassicMapLoader.LoadTextureIntoBuffer(i, facets[i].CLWidth, facets[i].CLHeight, d.Scan0, d.Stride, settings.ClassicInstallPath, facets[i].CLName);
-						B.UnlockBits(d);
+						ClassicMapLoader.LoadTextureIntoBuffer(i, facets[i].CLWidth, facets[i].CLHeight, data.Scan0, data.Stride, settings.ClassicInstallPath, facets[i].CLName);
+						source.UnlockBits(data);
 
 						scale = 1f / (1 << settings.MapScale);
 						scaledWidth = (int)(facets[i].CLWidth * scale);
 						scaledHeight = (int)(facets[i].CLHeight * scale);
-						Bitmap C = new Bitmap(scaledWidth, scaledHeight, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
-						Graphics g = Graphics.FromImage(C);
+						Bitmap scaled = new Bitmap(scaledWidth, scaledHeight, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
+						Graphics g = Graphics.FromImage(scaled);
 						g.InterpolationMode = InterpolationMode.NearestNeighbor;
-						g.DrawImage(B, 0, 0, scaledWidth, scaledHeight);
+						g.DrawImage(source, 0, 0, scaledWidth, scaledHeight);
 						g.Dispose();
 						g = null;
 
 						Quantizer quantizer = new Quantizer(256);
-						Bitmap E = quantizer.Convert(C);
+						Bitmap indexed = quantizer.Convert(scaled);
 
-						WriteBmpToFile(fn, E);
+						WriteBmpToFile(fileName, indexed);
 						quantizer = null;
-						B.Dispose();
-						B = null;
-						C.Dispose();
-						C = null;
-						d = null;
-						E.Dispose();
-						E = null;
+						source.Dispose();
+						source = null;
+						scaled.Dispose();
+						scaled = null;
+						data = null;
+						indexed.Dispose();
+						indexed = null;
 					} else {
 						if (!File.Exists(settings.ClassicInstallPath + StringDecryptor.DecodeString(-1095774372) + facets[i].CLName))
 							MessageBox.Show(StringDecryptor.DecodeString(-1095774751) + settings.ClassicInstallPath + StringDecryptor.DecodeString(-1095774372) + facets[i].CLName, StringDecryptor.DecodeString(-1095775148));
@@ -1259,27 +1259,27 @@ internal sealed partial class MainForm : Form
 	/// Scales, then rotates by rotation*45 degrees when Tilt is on. Pass 1 for world to screen and
 	/// -1 for screen to world. Results are truncated to int.
 	/// </summary>
-	void Form_coord_parse(ref int x, ref int y, float zoom, int rotation)
+	void Form_coord_transform(ref int x, ref int y, float zoom, int rotation)
 	{
 		x = (int)(x * zoom);
 		y = (int)(y * zoom);
 		if (settings.Tilt) {
-			int rx = (int)(Math.Cos(rotation * 3.141592653589793 / 4d) * x - Math.Sin(rotation * 3.141592653589793 / 4d) * y);
-			int ry = (int)(Math.Sin(rotation * 3.141592653589793 / 4d) * x + Math.Cos(rotation * 3.141592653589793 / 4d) * y);
+			int rx = (int)(Math.Cos(rotation * Math.PI / 4d) * x - Math.Sin(rotation * Math.PI / 4d) * y);
+			int ry = (int)(Math.Sin(rotation * Math.PI / 4d) * x + Math.Cos(rotation * Math.PI / 4d) * y);
 			x = rx;
 			y = ry;
 		}
 	}
 
-	void Form_coord_parse(ref float x, ref float y, float zoom, int rotation)
+	void Form_coord_transform(ref float x, ref float y, float zoom, int rotation)
 	{
 		x = x * zoom;
 		y = y * zoom;
 		if (settings.Tilt) {
 			// The float overload also truncates after rotating, so tilted offsets lose their
 			// fraction.
-			float rx = (int)(Math.Cos(rotation * 3.141592653589793 / 4d) * x - Math.Sin(rotation * 3.141592653589793 / 4d) * y);
-			float ry = (int)(Math.Sin(rotation * 3.141592653589793 / 4d) * x + Math.Cos(rotation * 3.141592653589793 / 4d) * y);
+			float rx = (int)(Math.Cos(rotation * Math.PI / 4d) * x - Math.Sin(rotation * Math.PI / 4d) * y);
+			float ry = (int)(Math.Sin(rotation * Math.PI / 4d) * x + Math.Cos(rotation * Math.PI / 4d) * y);
 			x = rx;
 			y = ry;
 		}
@@ -1356,7 +1356,7 @@ internal sealed partial class MainForm : Form
 			}
 			sx = markers.objects[i].x - (int)cmapx;
 			sy = markers.objects[i].y - (int)cmapy;
-			Form_coord_parse(ref sx, ref sy, settings.Zoom, 1);
+			Form_coord_transform(ref sx, ref sy, settings.Zoom, 1);
 			sx += ClientSize.Width / 2;
 			sy += ClientSize.Height / 2;
 			// Marker icons are 31x31, so subtracting 15 centres them on the point.
@@ -1369,7 +1369,7 @@ internal sealed partial class MainForm : Form
 			hoverMarkerIndex = foundIndex;
 			sx = markers.objects[foundIndex].x - (int)cmapx;
 			sy = markers.objects[foundIndex].y - (int)cmapy;
-			Form_coord_parse(ref sx, ref sy, settings.Zoom, 1);
+			Form_coord_transform(ref sx, ref sy, settings.Zoom, 1);
 			sx += ClientSize.Width / 2;
 			sy += ClientSize.Height / 2;
 			textSize = g.MeasureString(markers.objects[foundIndex].desc, labelFont);
@@ -1387,8 +1387,8 @@ internal sealed partial class MainForm : Form
 				sy = ClientSize.Height - textRect.Height - 4;
 			backBrush = new SolidBrush(Color.FromArgb(128, 0, 0, 0));
 			g.FillRectangle(backBrush, sx - 2, sy - 2, textRect.Width + 4, textRect.Height + 4);
-			g.DrawString(markers.objects[foundIndex].desc, labelFont, shadowBrush, (float)(sx + 2), (float)(sy + 2));
-			g.DrawString(markers.objects[foundIndex].desc, labelFont, labelBrush, (float)sx, (float)sy);
+			g.DrawString(markers.objects[foundIndex].desc, labelFont, shadowBrush, sx + 2, sy + 2);
+			g.DrawString(markers.objects[foundIndex].desc, labelFont, labelBrush, sx, sy);
 			backBrush.Dispose();
 			// Returning here skips the reset below, so the menu text and hoverMarkerIndex stay
 			// tied to the hovered marker until a draw finds none.
@@ -1416,8 +1416,8 @@ internal sealed partial class MainForm : Form
 			frame = (int)(intervalCount * 17L & 63L);
 			g.DrawImage(arrowSheet, halfW - 15, 2, new Rectangle(frame * 30, 0, 30, 30), GraphicsUnit.Pixel);
 			// Substring(0, 3) throws if a facet name is shorter than three characters.
-			g.DrawString(facets[facet].Name.Substring(0, 3), labelFont, shadowBrush, (float)(halfW - 15 - 1), 29f);
-			g.DrawString(facets[facet].Name.Substring(0, 3), labelFont, attWhiteBrush, (float)(halfW - 15), 30f);
+			g.DrawString(facets[facet].Name.Substring(0, 3), labelFont, shadowBrush, halfW - 15 - 1, 29f);
+			g.DrawString(facets[facet].Name.Substring(0, 3), labelFont, attWhiteBrush, halfW - 15, 30f);
 			return;
 		}
 		px = (int)cmapx;
@@ -1434,7 +1434,7 @@ internal sealed partial class MainForm : Form
 			angle = (angle + 45f) % 360f;
 		}
 		angle = 360f - angle;
-		Form_coord_parse(ref distance_x, ref distance_y, settings.Zoom, 1);
+		Form_coord_transform(ref distance_x, ref distance_y, settings.Zoom, 1);
 		// Clips the offset along the ray from the centre until it lies inside the window less 32
 		// px, so the arrow sticks to the edge when the target is off screen.
 		code = ClipCode((int)distance_x, (int)distance_y, centerX, centerY);
@@ -1464,7 +1464,7 @@ internal sealed partial class MainForm : Form
 		// give frame 64, so it wraps to 0.
 		frame = (int)(angle / 5.625f);
 		if (frame == 64) frame = 0;
-		g.DrawImage(arrowSheet, distance_x + halfW - 15f, distance_y + halfH - 15f, (RectangleF)new Rectangle(frame * 30, 0, 30, 30), GraphicsUnit.Pixel);
+		g.DrawImage(arrowSheet, distance_x + halfW - 15f, distance_y + halfH - 15f, new Rectangle(frame * 30, 0, 30, 30), GraphicsUnit.Pixel);
 	}
 
 	/// <summary>
@@ -1472,16 +1472,15 @@ internal sealed partial class MainForm : Form
 	/// Zero means the point lies inside the box of half-size width by height.
 	/// </summary>
 	int ClipCode(int x, int y, int width, int height) {
-		int code = 0;
 		if (y > height)
-			return code = 1;
+			return 1;
 		if (y < -height)
-			return code = 2;
+			return 2;
 		if (x > width)
-			return code = code + 4;
+			return 4;
 		if (x < -width)
-			return code = code + 8;
-		return code;
+			return 8;
+		return 0;
 	}
 
 	/// <summary>
@@ -1546,8 +1545,8 @@ internal sealed partial class MainForm : Form
 		// A full 360 degrees is 21600 minutes, spread over 5120 tiles horizontally and 4096 tiles
 		// vertically. For example, x = 1323 + 512 gives 2160 minutes, which is 36 degrees 0
 		// minutes.
-		lon = 21600f * ((float)x - (float)originX) / 5120f;
-		lat = 21600f * ((float)y - (float)originY) / 4096f;
+		lon = 21600f * (x - originX) / 5120f;
+		lat = 21600f * (y - originY) / 4096f;
 		// Wraps into (-10800, 10800], a half circle either way, before the sign is turned into a
 		// direction label.
 		if (lon > 10800f) lon -= 21600f;
@@ -1884,7 +1883,7 @@ internal sealed partial class MainForm : Form
 			// with rotation -1, like dragging.
 			vecx = (int)(dx * timer1.Interval / (float)dtime.TotalMilliseconds);
 			vecy = (int)(dy * timer1.Interval / (float)dtime.TotalMilliseconds);
-			Form_coord_parse(ref vecx, ref vecy, 1, -1);
+			Form_coord_transform(ref vecx, ref vecy, 1, -1);
 		}
 		else
 		{
