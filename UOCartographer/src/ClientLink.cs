@@ -42,12 +42,12 @@ internal sealed class ClientLink
         if (MainForm.settings.UserName.Length < 1 ||
             MainForm.settings.PasswordHash.Length < 1)
         {
-            DialogResult r = MessageBox.Show("Account settings are not complete.  Please run Options->File Locations... and correct this.", "Login failed.");
+            MessageBox.Show("Account settings are not complete.  Please run Options->File Locations... and correct this.", "Login failed.");
             return false;
         }
         if (MainForm.settings.Address.Length < 2)
         {
-            DialogResult r = MessageBox.Show("No address was supplied.  Please run Options->File Locations... and correct this.", "Login failed.");
+            MessageBox.Show("No address was supplied.  Please run Options->File Locations... and correct this.", "Login failed.");
             return false;
         }
         IPAddress[] ips = Dns.GetHostAddresses(MainForm.settings.Address);
@@ -341,9 +341,7 @@ internal sealed class ClientLink
         byte[] sha1Data = new byte[16 + uname.Length + pass.Length];
 
         int chomp, i;
-        byte[] hashBytes = new byte[20];
-
-        hashBytes = Convert.FromBase64String(hash);
+        byte[] hashBytes = Convert.FromBase64String(hash);
 
         chomp = 0;
         for (i = 0; i < 16; i++)

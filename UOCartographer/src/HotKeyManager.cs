@@ -22,8 +22,7 @@ public sealed class HotKeyManager : IDisposable
     {
         // IDs start at 1 and the counter advances before the call, even when registration then
         // fails, so Dispose can walk every ID handed out.
-        int currentID = this._currentID;
-        this._currentID = currentID + 1;
+        this._currentID++;
         if (!RegisterHotKey(this._window.Handle, this._currentID, (uint)modifier, (uint)key))
         {
             throw new InvalidOperationException(StringDecryptor.DecodeString(-1095777538));

@@ -27,7 +27,7 @@ public abstract class IndexedImageConverter
         Rectangle rect = new Rectangle(0, 0, width, height);
         // The source must be a Bitmap; any other Image type throws InvalidCastException here.
         Bitmap bitmap = (Bitmap)source;
-        Bitmap bitmap2 = new Bitmap(width, height, PixelFormat.Format8bppIndexed);
+        Bitmap output = new Bitmap(width, height, PixelFormat.Format8bppIndexed);
         BitmapData data = null;
 
         try
@@ -44,16 +44,16 @@ public abstract class IndexedImageConverter
 
             // Palette is returned as a copy, so the built one must be assigned back; it is built
             // after the visit pass so it can use what was gathered there.
-            bitmap2.Palette = BuildPalette(bitmap2.Palette);
+            output.Palette = BuildPalette(output.Palette);
 
-            QuantizePixels(data, bitmap2, width, height, rect);
+            QuantizePixels(data, output, width, height, rect);
         }
         finally
         {
             bitmap.UnlockBits(data);
         }
 
-        return bitmap2;
+        return output;
     }
 
     protected virtual unsafe void PreprocessPixels(BitmapData sourceData, int width, int height)
@@ -89,16 +89,16 @@ public abstract class IndexedImageConverter
             PixelValue* pPreviousPixel = (PixelValue*)pSourcePixel;
             PixelValue* pCurrentPixel = (PixelValue*)pSourcePixel;
 
-            byte* pNextPixel = (byte*)outputData.Scan0.ToPointer();
+            byte* pDestinationPixel = (byte*)outputData.Scan0.ToPointer();
             // Seeds the cached index from the first pixel, so the first comparison matches without
             // a second lookup.
             byte pixelValue = GetPixelIndex(pCurrentPixel);
-            *pNextPixel = pixelValue;
+            *pDestinationPixel = pixelValue;
 
             for (int y = 0; y < height; y++)
             {
                 pCurrentPixel = (PixelValue*)pSourcePixel;
-                pNextPixel = (byte*)outputData.Scan0.ToPointer() + (y * outputData.Stride);
+                pDestinationPixel = (byte*)outputData.Scan0.ToPointer() + (y * outputData.Stride);
 
                 for (int x = 0; x < width; x++)
                 {
@@ -110,10 +110,10 @@ public abstract class IndexedImageConverter
                         pixelValue = GetPixelIndex(pCurrentPixel);
                         pPreviousPixel = pCurrentPixel;
                     }
-                    *pNextPixel = pixelValue;
+                    *pDestinationPixel = pixelValue;
 
                     pCurrentPixel++;
-                    pNextPixel++;
+                    pDestinationPixel++;
                 }
                 pSourcePixel += sourceData.Stride;
             }

@@ -52,8 +52,8 @@ internal sealed class MarkerStore
         file.Close();
         MainForm.BuildMarkerIcons(categoryCount);
 
-        DirectoryInfo taz = new DirectoryInfo(".");
-        FileInfo[] fis = taz.GetFiles("*.txt");
+        DirectoryInfo directory = new DirectoryInfo(".");
+        FileInfo[] fis = directory.GetFiles("*.txt");
         for (int i = 0; i < fis.Length; i++)
         {
             if (File.Exists(fis[i].FullName))
@@ -61,8 +61,8 @@ internal sealed class MarkerStore
                 ParseMapFile(fis[i].FullName);
             }
         }
-        taz = new DirectoryInfo(MainForm.dataFolder);
-        fis = taz.GetFiles("*.txt");
+        directory = new DirectoryInfo(MainForm.dataFolder);
+        fis = directory.GetFiles("*.txt");
         for (int i = 0; i < fis.Length; i++)
         {
             if (File.Exists(fis[i].FullName))

@@ -19,24 +19,24 @@ internal sealed class ScreenCapture
     {
         IntPtr desktopWindow = User32.GetDesktopWindow();
         IntPtr windowDC = User32.GetDC(desktopWindow);
-        IntPtr intPtr = Gdi32.CreateCompatibleDC(windowDC);
+        IntPtr memoryDC = Gdi32.CreateCompatibleDC(windowDC);
         ScreenSize size = default(ScreenSize);
         size.Width = User32.GetSystemMetrics(0);
         size.Height = User32.GetSystemMetrics(1);
-        IntPtr intPtr2 = Gdi32.CreateCompatibleBitmap(windowDC, size.Width, size.Height);
-        if (intPtr2 != IntPtr.Zero)
+        IntPtr bitmapHandle = Gdi32.CreateCompatibleBitmap(windowDC, size.Width, size.Height);
+        if (bitmapHandle != IntPtr.Zero)
         {
-            IntPtr hgdiobj = Gdi32.SelectObject(intPtr, intPtr2);
-            Gdi32.BitBlt(intPtr, 0, 0, size.Width, size.Height, windowDC, 0, 0, 13369376);
+            IntPtr previousObject = Gdi32.SelectObject(memoryDC, bitmapHandle);
+            Gdi32.BitBlt(memoryDC, 0, 0, size.Width, size.Height, windowDC, 0, 0, 13369376);
             // The captured bitmap must be deselected from the memory DC before it is converted and
             // deleted.
-            Gdi32.SelectObject(intPtr, hgdiobj);
-            Gdi32.DeleteDC(intPtr);
+            Gdi32.SelectObject(memoryDC, previousObject);
+            Gdi32.DeleteDC(memoryDC);
             User32.ReleaseDC(desktopWindow, windowDC);
             // FromHbitmap builds a separate GDI+ bitmap, so the GDI bitmap can be deleted straight
             // after.
-            Bitmap result = Bitmap.FromHbitmap(intPtr2);
-            Gdi32.DeleteObject(intPtr2);
+            Bitmap result = Bitmap.FromHbitmap(bitmapHandle);
+            Gdi32.DeleteObject(bitmapHandle);
             GC.Collect();
             return result;
         }
@@ -73,14 +73,14 @@ internal sealed class ScreenCapture
         Bitmap bitmap = captureScreen();
         // The cursor is sampled after the screen, so a pointer that moved in between is drawn
         // where it ended up.
-        Bitmap bitmap2 = captureCursor(ref x, ref y);
+        Bitmap cursor = captureCursor(ref x, ref y);
         if (bitmap != null)
         {
-            if (bitmap2 != null)
+            if (cursor != null)
             {
-                Rectangle dstRect = new Rectangle(x, y, bitmap2.Width, bitmap2.Height);
+                Rectangle dstRect = new Rectangle(x, y, cursor.Width, cursor.Height);
                 Graphics graphics = Graphics.FromImage(bitmap);
-                graphics.DrawImage(bitmap2, dstRect);
+                graphics.DrawImage(cursor, dstRect);
                 graphics.Flush();
             }
             return bitmap;
