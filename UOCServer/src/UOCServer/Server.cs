@@ -36,10 +36,7 @@ namespace UOCServer
                 {
                     Settings = (Options)serializer.Deserialize(reader);
                 }
-                System.Type listType = typeof(System.Collections.ArrayList);
-                System.Type[] extraTypes = new System.Type[1];
-                extraTypes[0] = typeof(Users);
-                serializer = new System.Xml.Serialization.XmlSerializer(listType, extraTypes);
+                serializer = new System.Xml.Serialization.XmlSerializer(typeof(System.Collections.ArrayList), new System.Type[] { typeof(Users) });
                 using (System.IO.StreamReader reader = new System.IO.StreamReader(StringDecryptor.Decrypt(160628465)))
                 {
                     Server.Accounts = (System.Collections.ArrayList)serializer.Deserialize(reader);
@@ -58,13 +55,7 @@ namespace UOCServer
             System.IO.Stream stream = System.IO.File.Open(StringDecryptor.Decrypt(160628455), System.IO.FileMode.Append, System.IO.FileAccess.Write);
             System.IO.StreamWriter writer = new System.IO.StreamWriter(stream);
             System.DateTime now = System.DateTime.Now;
-            string[] parts = new string[5];
-            parts[0] = now.ToShortDateString();
-            parts[1] = StringDecryptor.Decrypt(160628440);
-            parts[2] = now.ToShortTimeString();
-            parts[3] = StringDecryptor.Decrypt(160628416);
-            parts[4] = text;
-            writer.WriteLine(string.Concat(parts));
+            writer.WriteLine(now.ToShortDateString() + StringDecryptor.Decrypt(160628440) + now.ToShortTimeString() + StringDecryptor.Decrypt(160628416) + text);
             writer.Close();
             if (this.logListBox.Items.Count > 500)
             {
@@ -195,7 +186,7 @@ namespace UOCServer
             uint sequence = (uint)packet[1] << 24 | (uint)packet[2] << 16 | (uint)packet[3] << 8 | packet[4];
             if (sequence < clients[slot].lastSequence)
             {
-                Log(string.Concat(new object[] { StringDecryptor.Decrypt(160628625), sequence, StringDecryptor.Decrypt(160628611), clients[slot].lastSequence }));
+                Log(StringDecryptor.Decrypt(160628625) + sequence + StringDecryptor.Decrypt(160628611) + clients[slot].lastSequence);
                 return;
             }
 
@@ -225,7 +216,7 @@ namespace UOCServer
                                     clients[slot].accountIndex = accountIndex;
                                     clients[slot].userName = name;
                                     salt = System.Convert.FromBase64String(account.salt);
-                                    Log(string.Concat(new object[] { StringDecryptor.Decrypt(160628621), name, StringDecryptor.Decrypt(160628734), clients[slot].accountIndex, StringDecryptor.Decrypt(160628714), slot }));
+                                    Log(StringDecryptor.Decrypt(160628621) + name + StringDecryptor.Decrypt(160628734) + clients[slot].accountIndex + StringDecryptor.Decrypt(160628714) + slot);
                                     break;
                                 }
 
@@ -262,7 +253,7 @@ namespace UOCServer
                             clients[slot].userName = name;
                             saltSource = string.Concat(StringDecryptor.Decrypt(160628568), Settings.port, name);
                             salt = hasher.ComputeHash(System.Text.Encoding.UTF8.GetBytes(saltSource));
-                            Log(string.Concat(new object[] { StringDecryptor.Decrypt(160628621), name, StringDecryptor.Decrypt(160628734), clients[slot].accountIndex, StringDecryptor.Decrypt(160628714), slot }));
+                            Log(StringDecryptor.Decrypt(160628621) + name + StringDecryptor.Decrypt(160628734) + clients[slot].accountIndex + StringDecryptor.Decrypt(160628714) + slot);
                         }
 
                         random.GetBytes(token);
@@ -348,7 +339,7 @@ namespace UOCServer
                         hash = hasher.ComputeHash(challenge);
                         if (System.Convert.ToBase64String(packet, 5, 20) == System.Convert.ToBase64String(hash))
                         {
-                            Log(string.Concat(new object[] { StringDecryptor.Decrypt(160627903), clients[slot].userName, StringDecryptor.Decrypt(160627887), clients[slot].accountIndex }));
+                            Log(StringDecryptor.Decrypt(160627903) + clients[slot].userName + StringDecryptor.Decrypt(160627887) + clients[slot].accountIndex);
                             token[0] = 255;
                             token[1] = (byte)clients[slot].accountIndex;
                             for (index = 0; index < 40; index++)
@@ -372,9 +363,7 @@ namespace UOCServer
                             token[1] = 255;
                         }
 
-                        System.Version version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
-                        string versionText = version.ToString();
-                        byte[] versionBytes = System.Text.Encoding.UTF8.GetBytes(versionText);
+                        byte[] versionBytes = System.Text.Encoding.UTF8.GetBytes(System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString());
                         BeginReply(1, clients[slot].lastSequence);
                         AppendReply(token, 2);
                         if (token[0] == 255)
@@ -441,7 +430,7 @@ namespace UOCServer
             System.TimeSpan idle = now - clients[pollIndex].lastActivity;
             if (clients[pollIndex].accountIndex >= 0 && idle.TotalSeconds > 15d)
             {
-                Log(string.Concat(new object[] { StringDecryptor.Decrypt(160627750), clients[pollIndex].accountIndex, StringDecryptor.Decrypt(160627735), clients[pollIndex].userName, StringDecryptor.Decrypt(160627712) }));
+                Log(StringDecryptor.Decrypt(160627750) + clients[pollIndex].accountIndex + StringDecryptor.Decrypt(160627735) + clients[pollIndex].userName + StringDecryptor.Decrypt(160627712));
                 clients[pollIndex].lastSequence = 0u;
                 clients[pollIndex].protocolStep = 0;
                 clients[pollIndex].accountIndex = -1;
@@ -665,10 +654,7 @@ namespace UOCServer
             serializer.Serialize(stream, Settings);
             stream.Close();
             stream = new System.IO.FileStream(StringDecryptor.Decrypt(160628465), System.IO.FileMode.Create, System.IO.FileAccess.Write);
-            System.Type listType = typeof(System.Collections.ArrayList);
-            System.Type[] extraTypes = new System.Type[1];
-            extraTypes[0] = typeof(Users);
-            serializer = new System.Xml.Serialization.XmlSerializer(listType, extraTypes);
+            serializer = new System.Xml.Serialization.XmlSerializer(typeof(System.Collections.ArrayList), new System.Type[] { typeof(Users) });
             serializer.Serialize(stream, Server.Accounts);
             stream.Close();
         }
