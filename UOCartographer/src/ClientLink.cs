@@ -170,10 +170,10 @@ internal sealed class ClientLink
         String dataStr = System.Text.Encoding.ASCII.GetString(buf, 7, 13);
         dataStr = dataStr.Trim();
 
-        StreamWriter logfile2 = File.AppendText(MainForm.dataFolder + "\\Distro.log");
-        logfile2.WriteLine("\t" + DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToShortTimeString() +
+        StreamWriter loginLog = File.AppendText(MainForm.dataFolder + "\\Distro.log");
+        loginLog.WriteLine("\t" + DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToShortTimeString() +
                             " " + MainForm.settings.UserName + " logged in. Running version " + dataStr);
-        logfile2.Close();
+        loginLog.Close();
 
         lastPR = DateTime.Now;
         return true;

@@ -9,11 +9,11 @@ using System.Runtime.InteropServices;
 /// </summary>
 public abstract class IndexedImageConverter
 {
-    private bool _hasAlpha;
+    private bool _singlePass;
 
-    public IndexedImageConverter(bool hasAlpha)
+    public IndexedImageConverter(bool singlePass)
     {
-        _hasAlpha = hasAlpha;
+        _singlePass = singlePass;
     }
 
     protected abstract unsafe byte GetPixelIndex(PixelValue* pixel);
@@ -36,9 +36,9 @@ public abstract class IndexedImageConverter
             // 4-byte PixelValue layout.
             data = bitmap.LockBits(rect, ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
 
-            if (!_hasAlpha)
+            if (!_singlePass)
             {
-                // The visit pass runs only for converters built with hasAlpha false.
+                // The visit pass runs only for converters built with singlePass false.
                 PreprocessPixels(data, width, height);
             }
 
