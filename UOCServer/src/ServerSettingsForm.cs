@@ -58,15 +58,15 @@ public sealed class ServerSettingsForm : Form
 			{
 				// Rows still holding the placeholder set on load are skipped, so only passwords
 				// typed into the grid are saved.
-				if (current.GetPassword() != StringDecryptor.Decrypt(160628009))
+				if (current.Password != StringDecryptor.Decrypt(160628009))
 				{
-					Server.SaveAccount(current.GetName(), current.GetPassword());
+					Server.SaveAccount(current.Name, current.Password);
 				}
 			}
 			else
 			{
 				// Global mode saves every account with the shared password and ignores grid edits.
-				Server.SaveAccount(current.GetName(), Server.Settings.globalpw);
+				Server.SaveAccount(current.Name, Server.Settings.globalpw);
 				globalPasswordTextBox.Text = string.Empty;
 			}
 		}
@@ -187,8 +187,8 @@ public sealed class ServerSettingsForm : Form
 			foreach (Server.Users account in Server.Accounts)
 			{
 				UserEntry item = new UserEntry();
-				item.SetName(account.name);
-				item.SetPassword(StringDecryptor.Decrypt(160628009));
+				item.Name = account.name;
+				item.Password = StringDecryptor.Decrypt(160628009);
 				users.Add(item);
 			}
 			usersGridView.DataSource = users;

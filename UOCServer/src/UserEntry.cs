@@ -7,23 +7,27 @@ internal sealed class UserEntry
 
 	private string password;
 
-	public string GetName()
+	public string Name
 	{
-		return name;
+		get
+		{
+			return name;
+		}
+		set
+		{
+			name = value;
+		}
 	}
 
-	public void SetName(string value)
+	public string Password
 	{
-		name = value;
-	}
-
-	public string GetPassword()
-	{
-		return password;
-	}
-
-	public void SetPassword(string value)
-	{
-		password = value;
+		get
+		{
+			return password;
+		}
+		set
+		{
+			password = value;
+		}
 	}
 }
